@@ -32,7 +32,18 @@ public class NativePluginMgr
 
     private NativePluginMgr()
     {
-        _nativePlugin = new NativePluginEditor();
+        switch (Application.platform)
+        {
+            case RuntimePlatform.Android:
+                _nativePlugin = new NativePluginAndroid();
+                break;
+            case RuntimePlatform.IPhonePlayer:
+                _nativePlugin = new NativePluginIOS();
+                break;
+            default:
+                _nativePlugin = new NativePluginEditor();
+                break;
+        }
     }
 
     /// <summary>
@@ -41,7 +52,7 @@ public class NativePluginMgr
     /// <returns></returns>
     public string GetPlatform()
     {
-        return "Unknown";
+        return Application.platform.ToString();
     }
 
     /// <summary>
