@@ -98,7 +98,7 @@ namespace UnityEngine
 				{
 					var fieldType = field.FieldType;
 					if ((field.IsPublic || field.IsDefined(typeof(SerializeField))) && fieldType.IsClass
-						&& (fieldType.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(fieldType)
+						&& fieldType.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(fieldType)
 						&& fieldType.GetConstructor(Type.EmptyTypes) != null && field.GetValue(component) == null)
 					{
 						field.SetValue(component, Activator.CreateInstance(fieldType));
