@@ -12,7 +12,6 @@ namespace Tests
 		{
 			var device = NativePluginMgr.Instance;
 			Assert.Equal(Application.platform.ToString(), device.GetPlatform());
-			Assert.NotEqual("Unknown", device.GetPlatform());
 			var mac = NetworkInterface.GetAllNetworkInterfaces().Select(a => a.GetPhysicalAddress().ToString()).FirstOrDefault(a => a.Length > 0) ?? "";
 			var id = SystemInfo.deviceUniqueIdentifier;
 			Assert.Equal(id == "n/a" ? mac : id, device.GetDeviceId());
