@@ -121,15 +121,7 @@ namespace UnityEngine
 		{
 			if (destroyed) return;
 			foreach (var child in transform.children.ToArray()) child.gameObject.DestroyNow();
-			foreach (var component in components)
-			{
-				if (component is MonoBehaviour behaviour)
-				{
-					if (behaviour.awakened) Engine.Send(behaviour, "OnDestroy");
-					Engine.behaviours.Remove(behaviour);
-				}
-				component.destroyed = true;
-			}
+			foreach (var component in components.ToArray()) component.DestroyNow();
 			transform.parent?.children.Remove(transform);
 			Engine.objects.Remove(this);
 			destroyed = true;
