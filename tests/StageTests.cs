@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using eltero.core;
 using Example;
 using UniRx;
@@ -10,6 +12,25 @@ namespace Tests
 {
 	public class StageTests
 	{
+		/// <summary>
+		/// A root whose setup lasts until the test finishes it; Forget leaves the world with no root.
+		/// </summary>
+		class SlowRoot : GContext
+		{
+			static TaskCompletionSource<bool> setup;
+
+			public static void Forget()
+			{
+				root = null;
+				Ready = false;
+				setup = new TaskCompletionSource<bool>();
+			}
+
+			public static void Finish() => setup.SetResult(true);
+
+			protected override Task SetupAsync() => setup.Task;
+		}
+
 		[Fact]
 		public void ContextsBoot()
 		{
@@ -32,6 +53,31 @@ namespace Tests
 			Assert.True(context.IsInited);
 			Object.Destroy(context.gameObject);
 			Engine.Step();
+
+			// Contexts that wake while the root sets up, or in one frame while there is none, add one root at most.
+			var roots = 0;
+			Engine.AddPrefab("SlowRoot", () => { roots++; return new GameObject("SlowRoot").AddComponent<SlowRoot>().gameObject; });
+			Engine.AddPrefab("SlowScene", () =>
+			{
+				var scene = new GameObject("SlowScene").AddComponent<SceneContext>();
+				scene.rootRef = new AssetReferenceGameObject("SlowRoot");
+				return scene.gameObject;
+			});
+			Engine.Run(async () =>
+			{
+				foreach (var rootFirst in new[] { true, false })
+				{
+					SlowRoot.Forget();
+					if (rootFirst) await Addressables.InstantiateAsync("SlowRoot").Task;
+					var scenes = await Task.WhenAll(Addressables.InstantiateAsync("SlowScene").Task, Addressables.InstantiateAsync("SlowScene").Task);
+					await Awaiters.NextFrame;
+					await Awaiters.NextFrame;
+					SlowRoot.Finish();
+					while (!scenes.All(scene => scene.GetComponent<SceneContext>().IsInited)) await Awaiters.NextFrame;
+					foreach (var scene in scenes) Object.Destroy(scene);
+				}
+			});
+			Assert.Equal(2, roots);
 		}
 
 		[Fact]

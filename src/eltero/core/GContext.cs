@@ -20,6 +20,10 @@ namespace eltero.core
         public AssetReferenceGameObject rootRef;
 
         protected static GContext root;
+        /// <summary>
+        /// Set by the first context that instantiates the root, so no other context instantiates it again.
+        /// </summary>
+        private static bool rootRequested;
 
         /// <summary>
         /// Container for storing instances. This container is available for all contexts,
@@ -64,7 +68,12 @@ namespace eltero.core
                 {
                     // Finishing instantiation does not mean the root has finished setting up,
                     // because its Awake runs asynchronously. Poll once per frame until Ready.
-                    await rootRef.InstantiateAsync();
+                    // Only a context that finds no root, and none requested, instantiates it.
+                    if (root == null && !rootRequested)
+                    {
+                        rootRequested = true;
+                        await rootRef.InstantiateAsync();
+                    }
                     while (!Ready)
                     {
                         await Awaiters.NextFrame;
