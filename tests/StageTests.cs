@@ -172,11 +172,13 @@ namespace Tests
 				await disposed;
 				Assert.False(SceneManager.GetSceneByName("Quiet").IsValid());
 				Assert.False(SceneManager.GetSceneByName("Trio").IsValid());
-				GContext.container.Unregister(trio.CurrentAct);
-				GContext.container.Unregister(trio);
-				GContext.container.Unregister(quiet);
+				Assert.Null(trio.CurrentAct);
+				Assert.Null(GContext.container.ResolveAct("Castle.Hall"));
+				Assert.Null(GContext.container.ResolveStage("Trio"));
+				Assert.Null(GContext.container.ResolveStage("Quiet"));
 			});
 			Assert.DoesNotContain("ActLoad Forest.Fight", log.Events);
+			Assert.Contains("ActUnloaded Castle.Hall", log.Events);
 			Assert.Contains("ActUnloaded Forest.Intro", log.Events);
 			Assert.Equal(new[] { "StageUnload Quiet", "StageUnloaded Quiet", "StageUnload Trio", "StageUnloaded Trio" }, log.Events.FindAll(e => e.StartsWith("StageUnload")));
 		}

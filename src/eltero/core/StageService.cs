@@ -36,12 +36,13 @@ public class StageService : IStageService, System.IDisposable
         stageDict.Count == 0 ? false : stageDict.Values.All(e => e.CurrentAct?.IsStarted ?? false);
 
     /// <summary>
-    /// Unloads every registered stage's scene, then clears the registry; the service is unusable
-    /// afterwards.
+    /// Unloads every registered stage as UnloadStageAsync does, then clears the registry; the
+    /// service is unusable afterwards.
     /// </summary>
     public async void Dispose()
     {
-        foreach (var stage in stageDict.Values)
+        // A copy, since each unload removes its stage from the registry.
+        foreach (var stage in stageDict.Values.ToList())
         {
             await DestroyStageAsync(stage.Id);
         }
@@ -229,12 +230,12 @@ public class StageService : IStageService, System.IDisposable
     }
 
     /// <summary>
-    /// Brackets the scene unload with Unload and Unloaded events.
+    /// Brackets the stage's unload with Unload and Unloaded events.
     /// </summary>
     protected virtual async Task DestroyStageAsync(string stageId)
     {
         GContext.Publish(new StageLoadEvent {state = EStageLoadState.Unload, stageId = stageId});
-        await SceneManager.UnloadSceneAsync(stageId);
+        await UnloadStageAsync(stageId);
         GContext.Publish(new StageLoadEvent {state = EStageLoadState.Unloaded, stageId = stageId});
     }
 
