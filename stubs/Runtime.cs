@@ -1,8 +1,7 @@
 // Stand-in for the Unity engine, which these machines lack: time, logging, the platform, the device,
-// JSON, the attributes the scripts carry, and Java interop with no Java VM behind it.
+// the attributes the scripts carry, and Java interop with no Java VM behind it.
 using System;
 using System.IO;
-using Newtonsoft.Json;
 
 namespace UnityEngine
 {
@@ -21,11 +20,6 @@ namespace UnityEngine
 		public static void Log(object message) => Console.WriteLine(message);
 		public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
-	}
-
-	public static class JsonUtility
-	{
-		public static string ToJson(object obj) => JsonConvert.SerializeObject(obj);
 	}
 
 	public static class Resources

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Diagnostics;
+using Newtonsoft.Json;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 
@@ -30,7 +31,7 @@ namespace eltero.core
                     if (arg is ICollection)
                     {
                         // The JSON result replaces the ToString output unless it is null.
-                        output = JsonUtility.ToJson(arg) ?? output;
+                        output = JsonConvert.SerializeObject(arg) ?? output;
                     }
                 }
                 else
