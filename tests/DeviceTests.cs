@@ -20,6 +20,22 @@ namespace Tests
 			Assert.Equal("WIFI", device.GetNetworkType());
 			Assert.Equal("", device.GetIpAdress());
 			Assert.Equal(mac, device.GetMacAdress());
+
+			// On Android the manager answers through the Android plugin, here with its fallbacks.
+			var previous = System.Environment.GetEnvironmentVariable("UNITY_PLATFORM");
+			System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
+			try
+			{
+				var onAndroid = (NativePluginMgr)System.Activator.CreateInstance(typeof(NativePluginMgr), true);
+				Assert.Equal("Android", onAndroid.GetPlatform());
+				Assert.Equal("ANDROID_NULL", onAndroid.GetApplicationMetaDataValue("channel"));
+				Assert.Equal("N/A", onAndroid.GetNetworkType());
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("UNITY_PLATFORM", previous);
+				System.Activator.CreateInstance(typeof(NativePluginMgr), true);
+			}
 		}
 
 		[Fact]
