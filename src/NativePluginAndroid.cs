@@ -64,11 +64,11 @@ public class NativePluginAndroid : INativePlugin
     /// <returns></returns>
     public int GetDeviceLevel()
     {
-        // Without the plugin the level is fixed at 1.
+        // Without the plugin the level is fixed at Medium.
         if (NativePluginObject != null)
             return NativePluginObject.CallStatic<int>("GetDeviceLevel", UnityPlayer);
         else
-            return 1;
+            return (int)DeviceProfile.Medium;
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ public class NativePluginEditor : INativePlugin
     /// <returns></returns>
     public int GetDeviceLevel()
     {
-        return 2;
+        return (int)DeviceProfile.High;
     }
 
     /// <summary>

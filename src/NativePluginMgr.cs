@@ -76,7 +76,7 @@ public class NativePluginMgr
         if (_nativePlugin != null)
             return _nativePlugin.GetDeviceLevel();
         else
-            return -1;
+            return (int)DeviceProfile.None;
     }
 
     /// <summary>
