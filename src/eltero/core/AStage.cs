@@ -27,7 +27,7 @@ namespace eltero.core
 		{
 			if (!string.IsNullOrEmpty(startActId))
 			{
-				IAct act = await LoadActAsync(startActId);
+				await LoadActAsync(startActId);
 			}
 		}
 

@@ -45,9 +45,8 @@ namespace eltero.core
 			var instance = scope.GetInstance(instanceType);
 			// An IInjectable is injected only on its first resolve and then flagged. Other
 			// instances are returned without injection.
-			if (instance != null && instance is IInjectable)
+			if (instance is IInjectable inInjectable)
 			{
-				var inInjectable = instance as IInjectable;
 				if (!inInjectable.IsInjected)
 				{
 					Injector.Inject(instance, scope);

@@ -78,8 +78,7 @@ public class StageService : IStageService, System.IDisposable
         );
         // Each old stage unloads its act without requesting the next one, stops, and leaves the
         // container before its scene goes away.
-        var values = stageDict.Values;
-        foreach (var stack in values)
+        foreach (var stack in stageDict.Values)
         {
             await stack.UnloadActAsync(false);
             await stack.Stop();
