@@ -14,13 +14,13 @@ namespace eltero.core
     
     public class EventManager<TEvent>: IEventManager<TEvent>
     {
-        private UniRx.Subject<TEvent> _eventType;
+        private UniRx.Subject<TEvent> _eventSubject;
 
         private string _eventId;
         public UniRx.Subject<TEvent> EventSubject
         {
-            get => _eventType ?? (_eventType = new UniRx.Subject<TEvent>());
-            set => _eventType = value;
+            get => _eventSubject ?? (_eventSubject = new UniRx.Subject<TEvent>());
+            set => _eventSubject = value;
         }
 
         public string EventId
@@ -49,7 +49,7 @@ namespace eltero.core
         {
             // Reads the field, not the property, so an event published before anyone asked for
             // EventSubject creates no subject and is dropped.
-            _eventType?.OnNext(evt);
+            _eventSubject?.OnNext(evt);
         }
     }
 }

@@ -78,13 +78,13 @@ public class StageService : IStageService, System.IDisposable
         );
         // Each old stage unloads its act without requesting the next one, stops, and leaves the
         // container before its scene goes away.
-        foreach (var stack in stageDict.Values)
+        foreach (var oldStage in stageDict.Values)
         {
-            await stack.UnloadActAsync(false);
-            await stack.Stop();
+            await oldStage.UnloadActAsync(false);
+            await oldStage.Stop();
 
-            ContainerStageExtenssion.Unregister(GContext.container, stack);
-            sceneInstanceDict.Remove(stack.Id);
+            ContainerStageExtenssion.Unregister(GContext.container, oldStage);
+            sceneInstanceDict.Remove(oldStage.Id);
         }
 
         // Frees assets left over from the old stages before the new scene loads.
